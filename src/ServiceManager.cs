@@ -76,7 +76,7 @@ public static class ServiceManager
     /// Startet einen Dienst und wartet bis zum Zustand "Running".
     /// Fortgesetzte Dienste (Paused) werden per <see cref="ServiceController.Continue"/> fortgesetzt.
     /// </summary>
-    public static void Start(string serviceName, TimeSpan timeout, string machineName = ".")
+    public static void Start(string serviceName, TimeSpan? timeout = null, string machineName = ".")
     {
         using var sc = new ServiceController(serviceName, machineName);
         // Rereads the state so the checks below see the service as it is now.
@@ -99,13 +99,13 @@ public static class ServiceManager
 
         // WaitForStatus throws System.ServiceProcess.TimeoutException when Running isn't reached
         // in time, and the service stays in whatever state it has reached.
-        sc.WaitForStatus(ServiceControllerStatus.Running, timeout);
+        sc.WaitForStatus(ServiceControllerStatus.Running, timeout ?? DefaultTimeout);
     }
 
     /// <summary>
     /// Beendet einen Dienst (samt abhängiger Dienste) und wartet bis zum Zustand "Stopped".
     /// </summary>
-    public static void Stop(string serviceName, TimeSpan timeout, string machineName = ".")
+    public static void Stop(string serviceName, TimeSpan? timeout = null, string machineName = ".")
     {
         using var sc = new ServiceController(serviceName, machineName);
         sc.Refresh();
@@ -122,14 +122,14 @@ public static class ServiceManager
         if (sc.Status != ServiceControllerStatus.StopPending)
             sc.Stop(true);
 
-        sc.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
+        sc.WaitForStatus(ServiceControllerStatus.Stopped, timeout ?? DefaultTimeout);
     }
 
     /// <summary>
     /// Startet den Dienst neu (Stop + Start). Nutzt dafür <see cref="ServiceController.Refresh"/>,
     /// damit <see cref="ServiceController.CanStop"/> nicht aus dem Cache kommt.
     /// </summary>
-    public static void Restart(string serviceName, TimeSpan timeout, string machineName = ".")
+    public static void Restart(string serviceName, TimeSpan? timeout = null, string machineName = ".")
     {
         // Start runs only after Stop returns, so any exception from Stop skips the start. Each
         // call gets the full timeout, so a restart with 60 seconds may block for up to 120
