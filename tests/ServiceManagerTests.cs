@@ -1,4 +1,3 @@
-using System.ServiceProcess;
 using Xunit;
 
 namespace Valreza.ServiceControl.Tests;
