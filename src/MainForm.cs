@@ -323,7 +323,7 @@ public partial class MainForm : Form
         return ex switch
         {
             System.ServiceProcess.TimeoutException => "Zeitüberschreitung – der Dienst hat den Zielstatus nicht rechtzeitig erreicht.",
-            InvalidOperationException ioe when ioe.InnerException is System.ComponentModel.Win32Exception w => w.Message,
+            InvalidOperationException ioe when ioe.InnerException is Win32Exception w => w.Message,
             _ => ex.Message,
         };
     }
