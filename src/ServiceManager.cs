@@ -74,7 +74,7 @@ public static class ServiceManager
 
     /// <summary>
     /// Startet einen Dienst und wartet bis zum Zustand "Running".
-    /// Fortgesetzte Dienste (Paused) werden per <see cref="ServiceController.Continue"/> fortgesetzt.
+    /// Angehaltene Dienste (Paused) werden per <see cref="ServiceController.Continue"/> fortgesetzt.
     /// </summary>
     public static void Start(string serviceName, TimeSpan? timeout = null, string machineName = ".")
     {
